@@ -40,8 +40,7 @@ namespace WebCommu
             int m = ((m_ActValue - d) / 100);
             int m2 = m % 100;
             int y = (m - m2) / 100;
-            // The checks allow day 31 in every month, so they do not rule out every invalid day.
-            if (y < 1900 || y > 4000 || m2 < 1 || m2 > 12 || d < 1 || d > 31)
+            if (y < 1900 || y > 4000 || m2 < 1 || m2 > 12 || d < 1 || d > DateTime.DaysInMonth(y, m2))
             {
                 return DateTime.MinValue;
             }

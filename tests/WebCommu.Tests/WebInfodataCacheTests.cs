@@ -9,6 +9,8 @@ namespace WebCommu.Tests
     {
         private static readonly int[] Types = { 1, 2, 4, 8, 16 };
 
+        public static readonly TheoryData<int> Kinds = new TheoryData<int>(Types);
+
         private static Dictionary<string, WebFileInfo> Cache(WebInfodataCache cache, int type)
         {
             switch (type)
@@ -44,11 +46,7 @@ namespace WebCommu.Tests
         }
 
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(4)]
-        [InlineData(8)]
-        [InlineData(16)]
+        [MemberData(nameof(Kinds))]
         public void PerKindLookupAndFilterUseOnlyThatKind(int type)
         {
             WebFileInfo own = Info("own", type, 1);
@@ -79,11 +77,7 @@ namespace WebCommu.Tests
         }
 
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(4)]
-        [InlineData(8)]
-        [InlineData(16)]
+        [MemberData(nameof(Kinds))]
         public void PerKindUpdateStoresNewAndCopiesOnlyHigherVersion(int type)
         {
             WebInfodataCache cache = new WebInfodataCache();

@@ -273,7 +273,7 @@ namespace WebCommu
         /// </summary>
         public void UpdateTargetInfo(List<WebFileInfo> list)
         {
-            // Locks on the dictionary instance. Only the Update method for the same kind locks the
+            // Locks on the dictionary instance. Only this method and UpdateWebFileInfo lock the
             // same object; lookups and filters take no lock.
             lock (m_AllTargetWebInfo)
             {
@@ -439,8 +439,7 @@ namespace WebCommu
         /// </summary>
         public void UpdateWebFileInfo(List<WebFileInfo> list)
         {
-            // Unlike the per-kind Update methods, this method takes no lock on the dictionaries it
-            // changes.
+            // Like the per-kind Update methods, each entry's merge locks the dictionary it changes.
             Dictionary<string, WebFileInfo> dict = null;
             for (int i = 0; i < list.Count; i++)
             {
@@ -470,27 +469,31 @@ namespace WebCommu
 
                 if (dict != null)
                 {
-                    if (dict.ContainsKey(list[i].m_ID))
+                    lock (dict)
                     {
-                        // Same rule as the per-kind Update methods: only a strictly higher m_Ver
-                        // replaces the cached fields, so an equal or older version is ignored.
-                        if (list[i].m_Ver > dict[list[i].m_ID].m_Ver)
+                        if (dict.ContainsKey(list[i].m_ID))
                         {
-                            dict[list[i].m_ID].m_Desc = list[i].m_Desc;
-                            dict[list[i].m_ID].m_Extra = list[i].m_Extra;
-                            dict[list[i].m_ID].m_FileCRC = list[i].m_FileCRC;
-                            dict[list[i].m_ID].m_FileSize = list[i].m_FileSize;
-                            dict[list[i].m_ID].m_FileURL = list[i].m_FileURL;
-                            dict[list[i].m_ID].m_Type = list[i].m_Type;
-                            dict[list[i].m_ID].m_Ver = list[i].m_Ver;
-                            dict[list[i].m_ID].m_VerDesc = list[i].m_VerDesc;
+                            // Same rule as the per-kind Update methods: only a strictly higher
+                            // m_Ver replaces the cached fields, so an equal or older version is
+                            // ignored.
+                            if (list[i].m_Ver > dict[list[i].m_ID].m_Ver)
+                            {
+                                dict[list[i].m_ID].m_Desc = list[i].m_Desc;
+                                dict[list[i].m_ID].m_Extra = list[i].m_Extra;
+                                dict[list[i].m_ID].m_FileCRC = list[i].m_FileCRC;
+                                dict[list[i].m_ID].m_FileSize = list[i].m_FileSize;
+                                dict[list[i].m_ID].m_FileURL = list[i].m_FileURL;
+                                dict[list[i].m_ID].m_Type = list[i].m_Type;
+                                dict[list[i].m_ID].m_Ver = list[i].m_Ver;
+                                dict[list[i].m_ID].m_VerDesc = list[i].m_VerDesc;
+                            }
                         }
-                    }
-                    else
-                    {
-                        // The incoming object itself is stored, so the cache and the caller's list
-                        // share that instance.
-                        dict.Add(list[i].m_ID, list[i]);
+                        else
+                        {
+                            // The incoming object itself is stored, so the cache and the caller's
+                            // list share that instance.
+                            dict.Add(list[i].m_ID, list[i]);
+                        }
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using WebCommu;
 using Xunit;
 
@@ -164,6 +165,16 @@ namespace WebCommu.Tests
             Assert.Equivalent(Info("id2", 2, 2), cached);
             cache.UpdateWebFileInfo(new List<WebFileInfo> { new WebFileInfo { m_ID = "id2", m_Type = 2, m_Ver = 2 } });
             Assert.Equal("id22", cached.m_FileURL);
+
+            // A per-kind Update holds the dictionary's lock; the routed merge waits for it.
+            Thread thread = new Thread(() => cache.UpdateWebFileInfo(new List<WebFileInfo> { Info("id2", 2, 3) }));
+            lock (cache.m_AllModelWebInfo)
+            {
+                thread.Start();
+                Assert.False(thread.Join(200));
+            }
+            thread.Join();
+            Assert.Equal(3, cached.m_Ver);
         }
 
         [Fact]

@@ -440,12 +440,9 @@ namespace WebCommu
         public void UpdateWebFileInfo(List<WebFileInfo> list)
         {
             // Like the per-kind Update methods, each entry's merge locks the dictionary it changes.
-            Dictionary<string, WebFileInfo> dict = null;
             for (int i = 0; i < list.Count; i++)
             {
-                // Reset on every pass so an unknown type does not reuse the previous entry's
-                // dictionary.
-                dict = null;
+                Dictionary<string, WebFileInfo> dict = null;
                 if (list[i].m_Type == 1)
                 {
                     dict = m_AllTargetWebInfo;
